@@ -1,0 +1,10 @@
+public class PopsicleCurrencyManager : CurrencyManagerBase
+{
+    public static PopsicleCurrencyManager instance = null;
+
+    void Awake()
+    {
+        instance = this;
+        instance.Initialize("popsicles");
+    }
+}
