@@ -5,9 +5,7 @@ using System.IO;
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 using DG.Tweening;
-using Sirenix.Serialization;
 using Sirenix.OdinInspector;
-using Sirenix.Serialization.Utilities;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Stores.BE;
 using UnityEngine;
 
 public class LulloDataController

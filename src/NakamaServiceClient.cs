@@ -21,17 +21,17 @@ public class NakamaServiceClient : IDisposable
     instance = this;
     if (Application.isEditor)
     {
-      _client = new Client("EDITOR_SERVER_KEY", "127.0.0.1", 7350, false) { Logger = new UnityLogger (), Trace = true };
+      _client = new Client("http", "127.0.0.1", 7350, "EDITOR_SERVER_KEY") { Logger = new UnityLogger () };
     }    
     else
     {      
       if (DevelopmentBuild.instance.IsDevelopmentBuild)
       {
-        _client = new Client("DEV_SERVER_KEY", "203.0.113.10", 7350, false) { Trace = true };
+        _client = new Client("http", "203.0.113.10", 7350, "DEV_SERVER_KEY");
       }
       else
       {       
-        _client = new Client("PROD_SERVER_KEY", "203.0.113.20", 7350, false);
+        _client = new Client("http", "203.0.113.20", 7350, "PROD_SERVER_KEY");
       }
     }
 
@@ -222,7 +222,7 @@ public class NakamaServiceClient : IDisposable
 
   public async Task<IApiLeaderboardRecordList> GetLeaderboard(string leaderboardId)
   {
-    var listLeaderboardRecordsResult = await _client.ListLeaderboardRecordsAsync(_session, leaderboardId, owners: new[] { _session.UserId }, limit: 50);
+    var listLeaderboardRecordsResult = await _client.ListLeaderboardRecordsAsync(_session, leaderboardId, ownerIds: new[] { _session.UserId }, limit: 50);
     return listLeaderboardRecordsResult;
   }
 
