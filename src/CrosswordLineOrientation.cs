@@ -1,0 +1,5 @@
+public enum CrosswordLineOrientation
+{
+    HORIZONTAL = 0,
+    VERTICAL = 1
+}

@@ -1,0 +1,6 @@
+public enum HintType
+{
+    Lolly,
+    Magnet,
+    Popsicle
+}
