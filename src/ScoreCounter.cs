@@ -19,5 +19,6 @@ public class ScoreCounter : MonoBehaviour
     void Awake()
     {
         instance = this;
+        CurrentScore = 0;
     }
 }
