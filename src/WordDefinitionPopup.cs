@@ -10,7 +10,7 @@ public class WordDefinitionPopup : MonoBehaviour
     public static WordDefinitionPopup instance;
     public Text wordText;
     public Text definitionText;
-    public string apiBaseUrl = "https://api.wordnik.com/v4/";
+    public string apiBaseUrl = "";
     public string apiKey;
     const int DefinitionCount = 3;
     string[] sections;

@@ -17,7 +17,7 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         var types = typeof(PuzzleRegion).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition).Concat(new[] {
-            typeof(UnityEngine.Purchasing.UnityPurchasing), typeof(UnityEngine.Advertisements.Advertisement),
+            typeof(UnityEngine.Purchasing.UnityPurchasing), typeof(UnityEngine.Purchasing.StandInStore), typeof(UnityEngine.Advertisements.Advertisement),
             typeof(Assets.SimpleAndroidNotifications.NotificationManager), typeof(Facebook.Unity.AccessToken) });
         initial ??= types.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             .Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
