@@ -51,20 +51,9 @@ namespace DG.Tweening
 
     public class Tweener : Tween { }
 
-    public static class DOTween
-    {
-        public static int Kill(object target, bool complete = false) => TweenRunner.Kill(target, null, complete);
-    }
-
     public static class TweenSettingsExtensions
     {
-        public static void Kill(this Tween t, bool complete = false)
-        {
-            if (t.killed) return;
-            if (complete) { t.apply(1f); t.onComplete?.Invoke(); }
-            t.killed = true;
-        }
-
+        public static void Kill(this Tween t) { t.killed = true; }
 
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween
@@ -85,18 +74,6 @@ namespace DG.Tweening
         {
             var from = t.localScale;
             return TweenRunner.Add(t, duration, p => t.localScale = Vector3.LerpUnclamped(from, endValue, p));
-        }
-
-        public static Tweener DOMove(this Transform t, Vector3 endValue, float duration, bool snapping = false)
-        {
-            var from = t.position;
-            return TweenRunner.Add(t, duration, p => t.position = Vector3.LerpUnclamped(from, endValue, p));
-        }
-
-        public static Tweener DOLocalMove(this Transform t, Vector3 endValue, float duration, bool snapping = false)
-        {
-            var from = t.localPosition;
-            return TweenRunner.Add(t, duration, p => t.localPosition = Vector3.LerpUnclamped(from, endValue, p));
         }
 
         // Moves position from where it is through the waypoints at constant speed (straight segments for every PathType).
@@ -168,7 +145,7 @@ namespace DG.Tweening
 
 namespace DG.Tweening.Core
 {
-    // Holds the running tweens (DOTween, iTween, LeanPool delays) and steps them once per frame.
+    // Holds the running tweens (DOTween, iTween) and steps them once per frame.
     public static class TweenRunner
     {
         static readonly List<Tween> running = new List<Tween>();
@@ -182,17 +159,11 @@ namespace DG.Tweening.Core
             return t;
         }
 
-        // Kills the target's tweens that have the given id (null: any).
-        public static int Kill(object target, object id, bool complete = false)
+        // Kills the target's tweens that have the given id.
+        public static void Kill(object target, object id)
         {
-            int n = 0;
-            foreach (var t in running.ToArray())
-            {
-                if (t.killed || !ReferenceEquals(t.target, target) || (id != null && !id.Equals(t.id))) continue;
-                t.Kill(complete);
-                n++;
-            }
-            return n;
+            foreach (var t in running)
+                if (ReferenceEquals(t.target, target) && id.Equals(t.id)) t.Kill();
         }
 
         static void Tick()

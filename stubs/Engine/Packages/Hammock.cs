@@ -1,6 +1,5 @@
-// Stand-in for the Hammock REST client (Hammock, Hammock.Serialization, Hammock.Web): the types the game uses, handing on to HttpClient.
+// Stand-in for the Hammock REST client (Hammock, Hammock.Serialization): the types the game uses, handing on to HttpClient.
 using System;
-using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
@@ -10,12 +9,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Hammock.Serialization;
-using Hammock.Web;
-
-namespace Hammock.Web
-{
-    public enum WebMethod { Get, Post, Delete, Put, Head, Options }
-}
 
 namespace Hammock.Serialization
 {
@@ -31,25 +24,16 @@ namespace Hammock.Serialization
         T Deserialize<T>(RestResponse<T> response);
     }
 
-    public class Utf8Serializer
-    {
-        public virtual Encoding ContentEncoding => Encoding.UTF8;
-    }
+    public class Utf8Serializer { }
 }
 
 namespace Hammock
 {
-    public delegate void RestCallback(RestRequest request, RestResponse response, object userState);
     public delegate void RestCallback<T>(RestRequest request, RestResponse<T> response, object userState);
 
     public class RestRequest
     {
         public string Path { get; set; }
-        public WebMethod? Method { get; set; }
-        public object UserState { get; set; }
-        internal readonly NameValueCollection headers = new NameValueCollection(), parameters = new NameValueCollection();
-        public void AddHeader(string name, string value) => headers.Add(name, value);
-        public void AddParameter(string name, string value) => parameters.Add(name, value);
     }
 
     public class RestResponseBase
@@ -89,38 +73,22 @@ namespace Hammock
         public ISerializer Serializer { get; set; }
         public IDeserializer Deserializer { get; set; }
 
-        public RestResponse Request(RestRequest request) => Send(request, new RestResponse());
-
-        public RestResponse<T> Request<T>(RestRequest request)
-        {
-            var r = Send(request, new RestResponse<T>());
-            if (Deserializer != null && r.InnerException == null) r.ContentEntity = Deserializer.Deserialize(r);
-            return r;
-        }
-
-        // Runs the call off the main thread and posts the callback to the caller's SynchronizationContext.
-        public void BeginRequest(RestRequest request, RestCallback callback) => Begin(() => Request(request), r => callback(request, r, request.UserState));
-
-        public void BeginRequest<T>(RestRequest request, RestCallback<T> callback) => Begin(() => Request<T>(request), r => callback(request, r, request.UserState));
-
-        static void Begin<R>(Func<R> call, Action<R> done)
+        // Runs the GET off the main thread and posts the callback to the caller's SynchronizationContext.
+        public void BeginRequest<T>(RestRequest request, RestCallback<T> callback)
         {
             var ctx = SynchronizationContext.Current;
             Task.Run(() =>
             {
-                var r = call();
-                if (ctx != null) ctx.Post(_ => done(r), null); else done(r);
+                var r = Send(request, new RestResponse<T>());
+                if (Deserializer != null && r.InnerException == null) r.ContentEntity = Deserializer.Deserialize(r);
+                if (ctx != null) ctx.Post(_ => callback(request, r, null), null); else callback(request, r, null);
             });
         }
 
         R Send<R>(RestRequest request, R r) where R : RestResponseBase
         {
             var url = Authority.TrimEnd('/') + "/" + (request.Path ?? "").TrimStart('/');
-            var query = string.Join("&", request.parameters.AllKeys.Select(k => Uri.EscapeDataString(k) + "=" + Uri.EscapeDataString(request.parameters[k])));
-            if (query.Length > 0) url += (url.Contains('?') ? "&" : "?") + query;
-            var method = request.Method ?? WebMethod.Get;
-            var msg = new HttpRequestMessage(new HttpMethod(method.ToString().ToUpperInvariant()), url);
-            foreach (var k in request.headers.AllKeys) msg.Headers.TryAddWithoutValidation(k, request.headers[k]);
+            var msg = new HttpRequestMessage(HttpMethod.Get, url);
             r.RequestUri = msg.RequestUri;
             r.RequestMethod = msg.Method.Method;
             r.RequestDate = DateTime.Now;

@@ -1,7 +1,5 @@
 // Stand-in for Lean Pool (Lean.Pool.LeanPool, Carlos Wilkes): clones prefabs or reuses despawned clones, deactivates on despawn.
 using System.Collections.Generic;
-using DG.Tweening;
-using DG.Tweening.Core;
 using UnityEngine;
 
 namespace Lean.Pool
@@ -36,12 +34,9 @@ namespace Lean.Pool
             return clone;
         }
 
-        public static void Despawn(Component c, float delay = 0f) => Despawn(c.gameObject, delay);
-
-        public static void Despawn(GameObject clone, float delay = 0f)
+        public static void Despawn(GameObject clone)
         {
             if (clone == null) return;
-            if (delay > 0f) { TweenRunner.Add(clone, delay, p => { }).OnComplete(() => Despawn(clone)); return; }
             if (!live.Remove(clone, out var prefab)) { Object.Destroy(clone); return; }
             clone.SetActive(false);
             if (!idle.TryGetValue(prefab, out var list)) idle[prefab] = list = new List<GameObject>();

@@ -161,8 +161,7 @@ public class MonoBehaviour : Behaviour
         return null;
     }
     public void StopCoroutine(Coroutine c) { if (c != null) c.done = true; }
-    public void StopCoroutine(IEnumerator e) => Host.StopRoutines(this, c => c.root == e);
-    public void StopAllCoroutines() => Host.StopRoutines(this, c => true);
+    public void StopAllCoroutines() => Host.StopRoutines(this);
     public void Invoke(string method, float time) => StartCoroutine(InvokeLater(method, time));
     IEnumerator InvokeLater(string method, float time)
     {
@@ -181,7 +180,6 @@ public class WaitForEndOfFrame : YieldInstruction { }
 public sealed class Coroutine : YieldInstruction
 {
     internal MonoBehaviour owner;
-    internal IEnumerator root;
     internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
     internal bool done, eof;
     internal object wait;

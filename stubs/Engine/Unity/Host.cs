@@ -166,7 +166,7 @@ public static class Host
 
     static void Deactivate(GameObject g)
     {
-        foreach (var m in g.comps.OfType<MonoBehaviour>().ToArray()) { Disable(m); StopRoutines(m, c => true); }
+        foreach (var m in g.comps.OfType<MonoBehaviour>().ToArray()) { Disable(m); StopRoutines(m); }
         foreach (var c in g.transform.children.ToArray()) if (c.go.activeSelf) Deactivate(c.go);
     }
 
@@ -207,7 +207,7 @@ public static class Host
             foreach (var m in list.SelectMany(x => x.comps).OfType<MonoBehaviour>().ToArray()) if (m.awoken) Call(m, "OnDestroy");
             foreach (var x in list)
             {
-                foreach (var c in x.comps) { c.destroyed = true; if (c is MonoBehaviour m) { StopRoutines(m, r => true); behaviours.Remove(m); } }
+                foreach (var c in x.comps) { c.destroyed = true; if (c is MonoBehaviour m) { StopRoutines(m); behaviours.Remove(m); } }
                 x.destroyed = true;
                 all.Remove(x);
             }
@@ -219,7 +219,7 @@ public static class Host
             {
                 Disable(m);
                 if (m.awoken) Call(m, "OnDestroy");
-                StopRoutines(m, r => true);
+                StopRoutines(m);
                 behaviours.Remove(m);
             }
             c.go.comps.Remove(c);
@@ -280,16 +280,16 @@ public static class Host
     // ---- coroutines ----
     internal static Coroutine StartRoutine(MonoBehaviour owner, IEnumerator e)
     {
-        var co = new Coroutine { owner = owner, root = e };
+        var co = new Coroutine { owner = owner };
         co.stack.Push(e);
         routines.Add(co);
         Resume(co);
         return co;
     }
 
-    internal static void StopRoutines(MonoBehaviour m, Func<Coroutine, bool> which)
+    internal static void StopRoutines(MonoBehaviour m)
     {
-        foreach (var c in routines) if (c.owner == (object)m && which(c)) c.done = true;
+        foreach (var c in routines) if (c.owner == (object)m) c.done = true;
     }
 
     static void Resume(Coroutine co)

@@ -41,7 +41,6 @@ public struct Vector3
     public static Vector3 forward => new Vector3(0, 0, 1);
     public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
     public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-    public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
     public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
@@ -100,17 +99,13 @@ public static class Mathf
     public const float PI = (float)Math.PI;
     public static float Sin(float f) => (float)Math.Sin(f);
     public static float Cos(float f) => (float)Math.Cos(f);
-    public static float Sqrt(float f) => (float)Math.Sqrt(f);
-    public static float Abs(float f) => Math.Abs(f);
     public static float Min(float a, float b) => Math.Min(a, b);
     public static float Max(float a, float b) => Math.Max(a, b);
     public static int Max(int a, int b) => Math.Max(a, b);
     public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-    public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
     public static float Clamp01(float v) => Clamp(v, 0f, 1f);
     public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
     public static float Round(float f) => (float)Math.Round(f);
-    public static int RoundToInt(float f) => (int)Math.Round(f);
 }
 
 public static class Random
@@ -181,10 +176,8 @@ public static class PlayerPrefs
     public static void DeleteKey(string k) => Data.Remove(k);
     public static void SetString(string k, string v) => Data[k] = v;
     public static void SetInt(string k, int v) => Data[k] = (long)v;
-    public static void SetFloat(string k, float v) => Data[k] = (double)v;
     public static string GetString(string k, string def = "") => Data.TryGetValue(k, out var v) && v is string s ? s : def;
     public static int GetInt(string k, int def = 0) => Data.TryGetValue(k, out var v) && v is long l ? (int)l : def;
-    public static float GetFloat(string k, float def = 0f) => Data.TryGetValue(k, out var v) && v is double d ? (float)d : def;
     public static void Save() { if (data != null) File.WriteAllText(FilePath, JsonConvert.SerializeObject(data, Formatting.Indented)); }
 }
 

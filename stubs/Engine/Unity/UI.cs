@@ -73,7 +73,6 @@ namespace UnityEngine.UI
         [SerializeField] Material m_Material;
         Coroutine fade;
         public Material material { get => m_Material ??= new Material(); set => m_Material = value; }
-        public RectTransform rectTransform => (RectTransform)transform;
         public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>();
 
         // Fades the CanvasRenderer's alpha (not color) over the duration, as Unity's tween runner does.
@@ -124,7 +123,6 @@ namespace UnityEngine.UI
         public class SliderEvent : UnityEvent<float> { }
         [SerializeField] float m_Value;
         public float minValue, maxValue = 1f;
-        public bool wholeNumbers;
         public SliderEvent onValueChanged = new SliderEvent();
         public float value
         {
@@ -132,7 +130,6 @@ namespace UnityEngine.UI
             set
             {
                 var v = Mathf.Clamp(value, minValue, maxValue);
-                if (wholeNumbers) v = Mathf.Round(v);
                 if (v == m_Value) return;
                 m_Value = v;
                 onValueChanged.Invoke(v);
