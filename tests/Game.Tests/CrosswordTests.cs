@@ -15,12 +15,6 @@ public class CrosswordTests : GameTest
     public CrosswordTests() => Console.SetOut(log);
     public override void Dispose() { Console.SetOut(stdout); base.Dispose(); }
 
-    static void Word(string w)
-    {
-        var wheel = Host.Texts().Where(t => t.path == "Canvas/Wheel/Letter(Clone)").ToList();
-        Drag(w.Select(c => wheel.First(t => t.text == c.ToString()).position).ToArray());
-    }
-
     int Heard(string clip) => log.ToString().Split('\n').Count(l => l.Trim() == "[Audio] " + clip);
     static CrosswordWord Line(string w) => PuzzleRegion.instance.puzzleLines.Single(l => l.wordData.Word == w);
     static string Letters(string w) => string.Concat(Line(w).Tiles.Select(t => string.IsNullOrEmpty(t.LetterText.text) ? "_" : t.LetterText.text));
@@ -46,9 +40,9 @@ public class CrosswordTests : GameTest
         Assert.Same(Line("ARTS").Tiles[1], Line("RAT").Tiles[0]);
         Assert.Equal("STAR", string.Concat(Host.Texts().Where(t => t.path == "Canvas/Wheel/Letter(Clone)").Select(t => t.text)));
 
-        Word("ST");
+        DragWord("ST");
         Assert.Equal("3 Letters Minimum", TextAt("Canvas/MessageBubble/Text"));
-        Word("RAT");
+        DragWord("RAT");
         Host.Step(1f);
         Assert.Equal(1, Heard("WordFoundCorrect"));
         Assert.Equal("RAT", Letters("RAT"));
@@ -57,11 +51,11 @@ public class CrosswordTests : GameTest
         Assert.Equal(("RAT", 3), (Found, ScoreCounter.instance.CurrentScore));
 
         var at = a.transform.localPosition;
-        Word("RAT");
+        DragWord("RAT");
         Assert.Equal("You've already found this word.", TextAt("Canvas/MessageBubble/Text"));
         Assert.NotEqual(at, a.transform.localPosition);
-        Word("SAT");
-        Word("STA");
+        DragWord("SAT");
+        DragWord("STA");
         Assert.Equal(Color.red, WordPreview.instance.text.color with { a = 1 });
         Host.Step(1f);
         Assert.Equal(("RAT,SAT", 6, 1), (Found, ScoreCounter.instance.CurrentScore, Heard("WordFoundAlready")));
@@ -77,12 +71,12 @@ public class CrosswordTests : GameTest
         Assert.Equal("RAT", TextAt("Canvas/WordDefinitionPopup(Clone)/Word"));
         Tap("Canvas/WordDefinitionPopup(Clone)/Close", 0.5f);
 
-        Word("ARTS");
+        DragWord("ARTS");
         Host.Step(0.9f);
         Assert.Equal(100, Tokens);
         Host.Step(0.2f);
         Assert.Equal(104, Tokens);
-        Word("STAR");
+        DragWord("STAR");
         Host.Step(6f);
         Assert.Equal("LevelComplete", Scene);
         Assert.Equal((0, 1, 2), (Prefs.GetInProgressData().Item1, Prefs.UnlockedWorld, Prefs.UnlockedLevel));
@@ -103,7 +97,7 @@ public class CrosswordTests : GameTest
         Host.Step(0.5f);
         Assert.Equal(("S___", "ARTS", "R__", 7), (Letters("STAR"), Letters("ARTS"), Letters("RAT"), ScoreCounter.instance.CurrentScore));
         Assert.Equal("ARTS:True:True:False,SAT:False:False:True", string.Join(",", ExtraWord.instance.WordsFound.Select(f => $"{f.Word}:{f.IsLevelWord}:{f.IsBonusWord}:{f.IsExtraWord}")));
-        Word("ARTS");
+        DragWord("ARTS");
         Assert.Equal("You've already found this word.", TextAt("Canvas/MessageBubble/Text"));
     }
 
@@ -111,8 +105,8 @@ public class CrosswordTests : GameTest
     public void AnExtraWordFoundAgainGivesNoFeedbackAndCountsOnce()
     {
         OpenLevel1();
-        Word("SAT");
-        Word("SAT");
+        DragWord("SAT");
+        DragWord("SAT");
         Host.Step(1f);
         Assert.Equal((1, "SAT", 3), (Heard("WordFoundExtra"), Found, ScoreCounter.instance.CurrentScore));
         Assert.Null(TextAt("Canvas/MessageBubble/Text"));
@@ -125,7 +119,7 @@ public class CrosswordTests : GameTest
         ConfigController.Config.adsStartAtLevelNumber = 0;
         CUtils.SetRemoveAds(true);
         Assert.False(Line("ARTS").Tiles[0].TokenImage.gameObject.activeSelf);
-        foreach (var w in new[] { "ARTS", "RAT", "STAR" }) { Word(w); Host.Step(1.5f); }
+        foreach (var w in new[] { "ARTS", "RAT", "STAR" }) { DragWord(w); Host.Step(1.5f); }
         Assert.Equal(100, Tokens);
         Host.Step(5f);
         Assert.Equal(("LevelComplete", 1, 2), (Scene, Prefs.UnlockedWorld, Prefs.UnlockedLevel));
@@ -138,7 +132,7 @@ public class CrosswordTests : GameTest
     {
         OpenLevel1();
         ConfigController.Config.adsStartAtLevelNumber = 1;
-        foreach (var w in new[] { "ARTS", "RAT", "STAR" }) { Word(w); Host.Step(1.5f); }
+        foreach (var w in new[] { "ARTS", "RAT", "STAR" }) { DragWord(w); Host.Step(1.5f); }
         Host.Step(5f);
         Assert.Contains("Advertisement: showing 'video'", log.ToString());
         Assert.Equal(("LevelComplete", 1, 2, 1), (Scene, Prefs.UnlockedWorld, Prefs.UnlockedLevel, Heard("LevelCompleteOpen")));

@@ -15,8 +15,7 @@ public class DefinitionTests : GameTest
 
     static void Word(string w)
     {
-        var wheel = Host.Texts().Where(t => t.path == "Canvas/Wheel/Letter(Clone)").ToList();
-        Drag(w.Select(c => wheel.First(t => t.text == c.ToString()).position).ToArray());
+        DragWord(w);
         Host.Step(1f);
     }
 

@@ -51,6 +51,23 @@ public abstract class GameTest : IDisposable
         Host.Release(); Host.Frame();
     }
 
+    // Drags a word over the crossword's letter wheel.
+    protected static void DragWord(string word)
+    {
+        var wheel = Host.Texts().Where(t => t.path == "Canvas/Wheel/Letter(Clone)").ToList();
+        Drag(word.Select(c => wheel.First(t => t.text == c.ToString()).position).ToArray());
+    }
+
+    // The log lines written while the action runs.
+    protected static string Log(Action action)
+    {
+        var console = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try { action(); } finally { Console.SetOut(console); }
+        return log.ToString();
+    }
+
     // Waits on a network answer: frames with real time between them, bounded.
     protected static bool WaitFor(Func<bool> done, double seconds = 10)
     {

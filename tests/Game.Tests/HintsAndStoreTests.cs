@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -12,15 +10,6 @@ public class HintsAndStoreTests : GameTest
     static int Tokens => TokenCurrencyManager.instance.GetBalance();
 
     void Crossword() { Boot(); Tap("Canvas/Play", 3f); }
-
-    // Debug.Log lines written while the action runs.
-    static string Log(Action action)
-    {
-        var out0 = Console.Out; var w = new StringWriter();
-        Console.SetOut(w);
-        try { action(); } finally { Console.SetOut(out0); }
-        return w.ToString();
-    }
 
     [Fact]
     public void HintsRevealAndDebitAndTheLastHintedWordCompletesTheLevel()

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using SimpleSQL;
@@ -23,14 +22,6 @@ public class HomeTests : GameTest
         Object.FindObjectOfType<SimpleSQLManager>().Close();
         Host.Quit();
         Launch(before);
-    }
-
-    static string Log(Action a)
-    {
-        var o = Console.Out; var w = new StringWriter();
-        Console.SetOut(w);
-        try { a(); } finally { Console.SetOut(o); }
-        return w.ToString();
     }
 
     static void DayAgo(long seconds) => ObscuredPrefs.SetLong("last_reward_date", CUtils.GetTodayEpochTime() - seconds);

@@ -44,7 +44,7 @@ public class LevelCompleteTests : GameTest
         Tap("Canvas/Play", 3f);
         foreach (var w in new[] { "SAT", "ART", "TAR", "ARTS", "RAT", "STAR" })
         {
-            Drag(w.Select(c => Host.Texts().First(t => t.path.EndsWith("Letter(Clone)") && t.text == c.ToString()).position).ToArray());
+            DragWord(w);
             Host.Step(1.5f);
         }
         for (int i = 0; i < 300 && Scene != "LevelComplete"; i++) Host.Frame();
@@ -60,13 +60,10 @@ public class LevelCompleteTests : GameTest
         Assert.Equal(new[] { Color.yellow, Color.white, Color.white }, new[] { 1, 2, 3 }.Select(i => Host.Find("Canvas/Star" + i).GetComponent<Image>().color));
         Assert.Equal(1, Prefs.GetAchievement("bonus1"));
 
-        var log = new StringWriter();
-        var console = Console.Out;
-        Console.SetOut(log);
-        try { Tap("Canvas/Share", 1f); } finally { Console.SetOut(console); }
+        var log = Log(() => Tap("Canvas/Share", 1f));
         var png = Path.Combine(Dir, "cache", "lullo_screenshot.png");
         Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(png).Take(4).ToArray());
-        Assert.Contains("NativeShare: 'Lullo - Can you do better?' 'Check out my score!' " + png, log.ToString());
+        Assert.Contains("NativeShare: 'Lullo - Can you do better?' 'Check out my score!' " + png, log);
         Assert.Equal(1, Prefs.GetAchievement("social1"));
 
         Tap("Canvas/Next", 1f);

@@ -68,7 +68,6 @@ public sealed class GameObject : Object
     IEnumerable<Component> Below(bool inactive) => !inactive && !activeInHierarchy ? new Component[0]
         : comps.Concat(transform.children.ToArray().SelectMany(c => c.go.Below(inactive)));
     public T GetComponentInChildren<T>(bool includeInactive = false) => Below(includeInactive).OfType<T>().FirstOrDefault();
-    public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Below(includeInactive).OfType<T>().ToArray();
     public void SendMessage(string method, object value = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) =>
         Host.SendMessage(this, method, value == null ? new object[0] : new[] { value }, o == SendMessageOptions.RequireReceiver);
 
@@ -86,12 +85,11 @@ public class Component : Object
     public override string name { get => go.name; set => go.name = value; }
     public T GetComponent<T>() => go.GetComponent<T>();
     public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
-    public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
     public void SendMessage(string method, object value = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) => go.SendMessage(method, value, o);
 }
 
 // Positions add up along the parents; rotation and scale never move children here.
-public class Transform : Component, IEnumerable
+public class Transform : Component
 {
     internal Transform parentT;
     internal readonly List<Transform> children = new List<Transform>();
@@ -117,7 +115,6 @@ public class Transform : Component, IEnumerable
     public Transform root => parentT == null ? this : parentT.root;
     public int childCount => children.Count;
     public Transform GetChild(int i) => children[i];
-    public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
     public void Rotate(Vector3 eulers) => m_LocalEuler += eulers;
     public Transform Find(string path)
     {
@@ -162,12 +159,6 @@ public class MonoBehaviour : Behaviour
     }
     public void StopCoroutine(Coroutine c) { if (c != null) c.done = true; }
     public void StopAllCoroutines() => Host.StopRoutines(this);
-    public void Invoke(string method, float time) => StartCoroutine(InvokeLater(method, time));
-    IEnumerator InvokeLater(string method, float time)
-    {
-        yield return new WaitForSeconds(time);
-        Host.Call(this, method);
-    }
 }
 
 public class ScriptableObject : Object { }
@@ -202,9 +193,6 @@ public class AudioClip : Object
 
 public class AudioSource : Behaviour
 {
-    public AudioClip clip;
-    public float volume = 1f;
-    public void Play() => Debug.Log("[Audio] " + clip?.name);
     public void PlayOneShot(AudioClip c, float volumeScale = 1f) => Debug.Log("[Audio] " + c?.name);
 }
 
