@@ -123,7 +123,7 @@ public class CrosswordTests : GameTest
         Assert.Equal(100, Tokens);
         Host.Step(5f);
         Assert.Equal(("LevelComplete", 1, 2), (Scene, Prefs.UnlockedWorld, Prefs.UnlockedLevel));
-        Assert.Equal(Tuple.Create(0, 11), Prefs.GetLevelData(1, 1));
+        Assert.Equal(Tuple.Create(1, 11), Prefs.GetLevelData(1, 1));
         Assert.DoesNotContain("Advertisement: showing", log.ToString());
     }
 

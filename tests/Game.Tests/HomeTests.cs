@@ -132,9 +132,9 @@ public class HomeTests : GameTest
     {
         Launch();
         var db = DatabaseManager.instance;
-        Assert.True(db.IsValidWord("star"));
+        Assert.Equal((true, false), (db.IsValidWord("star"), db.IsValidWord("USA")));
         var words = db.GetAllPossibleWords("STAR");
-        Assert.Equal(10, words.Count);
+        Assert.Equal(9, words.Count);
         Assert.Equal(words, db.GetAllPossibleWordsFromInMemoryList("STAR"));
         Assert.Contains("ARTS", words);
 

@@ -57,7 +57,7 @@ public class LevelCompleteTests : GameTest
         Host.Step(3f);
         Assert.Equal(107, Tokens);
         Assert.True(InputOn);
-        Assert.Equal(new[] { Color.yellow, Color.white, Color.white }, new[] { 1, 2, 3 }.Select(i => Host.Find("Canvas/Star" + i).GetComponent<Image>().color));
+        Assert.Equal(new[] { Color.yellow, Color.yellow, Color.white }, new[] { 1, 2, 3 }.Select(i => Host.Find("Canvas/Star" + i).GetComponent<Image>().color));
         Assert.Equal(1, Prefs.GetAchievement("bonus1"));
 
         var log = Log(() => Tap("Canvas/Share", 1f));
