@@ -38,7 +38,7 @@ public class CrosswordTests : GameTest
         Assert.Equal(9, PuzzleRegion.instance.puzzleTiles.Count);
         Assert.Same(Line("STAR").Tiles[0], Line("ARTS").Tiles[3]);
         Assert.Same(Line("ARTS").Tiles[1], Line("RAT").Tiles[0]);
-        Assert.Equal("STAR", string.Concat(Host.Texts().Where(t => t.path == "Canvas/Wheel/Letter(Clone)").Select(t => t.text)));
+        Assert.Equal("STAR", string.Concat(Host.Texts().Where(t => t.path.StartsWith("Canvas/Wheel/Letter(Clone)")).Select(t => t.text)));
 
         DragWord("ST");
         Assert.Equal("3 Letters Minimum", TextAt("Canvas/MessageBubble/Text"));

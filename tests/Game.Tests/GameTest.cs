@@ -54,7 +54,7 @@ public abstract class GameTest : IDisposable
     // Drags a word over the crossword's letter wheel.
     protected static void DragWord(string word)
     {
-        var wheel = Host.Texts().Where(t => t.path == "Canvas/Wheel/Letter(Clone)").ToList();
+        var wheel = Host.Texts().Where(t => t.path.StartsWith("Canvas/Wheel/Letter(Clone)")).ToList();
         Drag(word.Select(c => wheel.First(t => t.text == c.ToString()).position).ToArray());
     }
 

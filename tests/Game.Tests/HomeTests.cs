@@ -95,8 +95,9 @@ public class HomeTests : GameTest
         var (w1, w2) = (Item(0), Item(1));
         Assert.Equal(("6/6", true, false, true), (w1.ProgressText.text, w1.CompletedImage.gameObject.activeSelf, w1.LockImage.gameObject.activeSelf, w1.WorldButton.interactable));
         Assert.Equal(("3/6", true, false), (w2.ProgressText.text, w2.RightArrowImage.gameObject.activeSelf, w2.LockImage.gameObject.activeSelf));
-        w2.WorldButton.onClick.Invoke();
-        Assert.Equal((2, "Sugar Bay"), (GameState.CurrentWorld, GameState.CurrentWorldName));
+        Assert.Equal("Sugar Bay", TextAt("Canvas/Worlds/Content/WorldItem(Clone)[2]/Name"));
+        Tap("Canvas/Worlds/Content/WorldItem(Clone)[2]", 1f);
+        Assert.Equal(("Crossword", 2, "Sugar Bay"), (Scene, GameState.CurrentWorld, GameState.CurrentWorldName));
     }
 
     [Fact]

@@ -24,6 +24,6 @@ public class StartTests : GameTest
         var cells = level.CrosswordData.SelectMany(l => Enumerable.Range(0, l.Word.Length).Select(i => l.Orientation == CrosswordLineOrientation.HORIZONTAL
             ? (l.Position.x + i, l.Position.y) : (l.Position.x, l.Position.y - i))).Distinct().Count();
         Assert.Equal(cells, PuzzleRegion.instance.puzzleTiles.Count);
-        Assert.Equal(level.Letters.Length, Host.Texts().Count(t => t.path.EndsWith("Letter(Clone)")));
+        Assert.Equal(level.Letters.Length, Host.Texts().Count(t => t.path.Contains("/Letter(Clone)")));
     }
 }

@@ -102,7 +102,7 @@ public static class Host
         void Walk(Transform t, string path)
         {
             if (!t.go.activeSelf) return;
-            path = path == null ? t.name : path + "/" + t.name;
+            path = path == null ? Step(t) : path + "/" + Step(t);
             foreach (var tx in t.go.comps.OfType<Text>()) if (tx.enabled) list.Add((path, t.position, tx.text));
             foreach (var c in t.children.ToArray()) Walk(c, path);
         }
@@ -110,7 +110,20 @@ public static class Host
         return list;
     }
 
-    public static GameObject Find(string path) => FindPath(path, false);
+    // A host path names each object, with its rank among same-named siblings from the second on: "Item(Clone)[2]".
+    static string Step(Transform t)
+    {
+        int n = (t.parentT?.children ?? Roots.Select(g => g.transform)).TakeWhile(s => s != t).Count(s => s.name == t.name);
+        return n == 0 ? t.name : $"{t.name}[{n + 1}]";
+    }
+
+    public static GameObject Find(string path)
+    {
+        Transform t = null;
+        foreach (var step in path.Split('/'))
+            if ((t = (t?.children ?? Roots.Select(g => g.transform)).FirstOrDefault(s => Step(s) == step)) == null) return null;
+        return t.go;
+    }
 
     internal static GameObject FindPath(string path, bool activeOnly)
     {
