@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// World 1 Level 4: STONE (0,2) H and NOTES (4,5) V cross at E; WordNet has "stone" but not "notes".
+// World 1 Level 4: STONE (0,2) H and NOTES (4,5) V cross at E; WordNet has "stone", and "notes" by its base form "note".
 public class DefinitionTests : GameTest
 {
     const string Grid = "Canvas/Content/Grid/PuzzleRegion/GridArea/", Popup = "Canvas/WordDefinitionPopup(Clone)";
@@ -19,15 +19,20 @@ public class DefinitionTests : GameTest
         Host.Step(1f);
     }
 
+    static void Open(int world, int level)
+    {
+        Prefs.UnlockedWorld = world; Prefs.UnlockedLevel = level;
+        GameState.CurrentWorld = world; GameState.CurrentLevel = level;
+        SceneManager.LoadScene("Crossword");
+        Host.Step(0.5f);
+    }
+
     [Fact]
     public void TappingASolvedTileShowsTheDefinitionsOfEverySolvedWordOnIt()
     {
         using var servers = StandInServers.Start();
         Boot();
-        Prefs.UnlockedLevel = 4;
-        GameState.CurrentWorld = 1; GameState.CurrentLevel = 4;
-        SceneManager.LoadScene("Crossword");
-        Host.Step(0.5f);
+        Open(1, 4);
 
         Tap(Grid + "PuzzleWord (NOTES)/Tile (N)");
         Assert.Null(Host.Find(Popup));
@@ -47,7 +52,22 @@ public class DefinitionTests : GameTest
         Tap(Grid + "PuzzleWord (STONE)/Tile (E)");
         Assert.True(WaitFor(() => TextAt(Popup + "/Definition").Contains("\n\n")));
         Assert.Equal("STONE / NOTES", TextAt(Popup + "/Word"));
-        Assert.Equal(string.Join("\n", lines.Prepend("STONE")) + "\n\nNOTES\nNo definitions found for notes", TextAt(Popup + "/Definition"));
+        Assert.StartsWith(string.Join("\n", lines.Prepend("STONE")) + "\n\nNOTES\nnoun: a brief written record\n", TextAt(Popup + "/Definition"));
+    }
+
+    // World 2 Level 2: CLOUD (0,3) H and COULD (2,4) V cross at O; WordNet has no "could" nor a base form of it.
+    [Fact]
+    public void AWordWithoutDefinitionsShowsTheErrorMessage()
+    {
+        using var servers = StandInServers.Start();
+        Boot();
+        Open(2, 2);
+        Word("CLOUD");
+        Word("COULD");
+        Tap(Grid + "PuzzleWord (CLOUD)/Tile (O)");
+        Assert.True(WaitFor(() => TextAt(Popup + "/Definition").Contains("\n\n")));
+        Assert.StartsWith("CLOUD\nnoun: ", TextAt(Popup + "/Definition"));
+        Assert.EndsWith("\n\nCOULD\nNo definitions found for could", TextAt(Popup + "/Definition"));
     }
 
     static RestResponse<List<WordnikDefinition>> Typed(HttpStatusCode status, string type) =>
