@@ -41,7 +41,7 @@ public static class WordDefinitions
         // No entry for the exact form: its base forms, as WordNet finds them (the exception list, then the suffix rules).
         foreach (var (file, name) in Parts)
             foreach (var b in File.ReadLines(Dir + file + ".exc").Select(l => l.Split(' ')).Where(t => t[0] == lemma).SelectMany(t => t.Skip(1))
-                .Concat(Suffixes[file].Where(x => lemma.Length > x.ending.Length && lemma.EndsWith(x.ending)).Select(x => lemma[..^x.ending.Length] + x.baseEnding)).Distinct().ToList())
+                .Concat(Suffixes[file].Where(x => lemma.Length > x.ending.Length && lemma.EndsWith(x.ending)).Select(x => lemma[..^x.ending.Length] + x.baseEnding)).Distinct())
                 Add(result, word, file, name, b);
         return result;
     }

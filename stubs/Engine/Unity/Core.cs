@@ -123,7 +123,7 @@ public class Transform : Component
             if ((t = t.children.FirstOrDefault(c => c.name == part)) == null) return null;
         return t;
     }
-    public int GetSiblingIndex() => (parentT?.children ?? Host.Objects.Select(g => g.transform).Where(t => t.parentT == null).ToList()).IndexOf(this);
+    public int GetSiblingIndex() => Host.Children(parentT).ToList().IndexOf(this);
     public void SetParent(Transform p, bool worldPositionStays = true)
     {
         bool was = go.activeInHierarchy;

@@ -33,6 +33,8 @@ public static class Host
     public static GameObject PrefabRoot { get; private set; }
     internal static GameObject[] Objects => all.ToArray();
     static IEnumerable<GameObject> Roots => Objects.Where(g => g.transform.parentT == null);
+    // A transform's children; the scene's root transforms for none.
+    internal static IEnumerable<Transform> Children(Transform parent) => parent?.children ?? Roots.Select(g => g.transform);
 
     public static void Reset(string persistentDataPath, string temporaryCachePath = null)
     {
@@ -113,7 +115,7 @@ public static class Host
     // A host path names each object, with its rank among same-named siblings from the second on: "Item(Clone)[2]".
     static string Step(Transform t)
     {
-        int n = (t.parentT?.children ?? Roots.Select(g => g.transform)).TakeWhile(s => s != t).Count(s => s.name == t.name);
+        int n = Children(t.parentT).TakeWhile(s => s != t).Count(s => s.name == t.name);
         return n == 0 ? t.name : $"{t.name}[{n + 1}]";
     }
 
@@ -121,7 +123,7 @@ public static class Host
     {
         Transform t = null;
         foreach (var step in path.Split('/'))
-            if ((t = (t?.children ?? Roots.Select(g => g.transform)).FirstOrDefault(s => Step(s) == step)) == null) return null;
+            if ((t = Children(t).FirstOrDefault(s => Step(s) == step)) == null) return null;
         return t.go;
     }
 
