@@ -24,10 +24,7 @@ public class CrosswordTests : GameTest
     void OpenLevel1(int unlockedLevel = 1)
     {
         Boot();
-        Prefs.UnlockedLevel = unlockedLevel;
-        GameState.CurrentWorld = GameState.CurrentLevel = 1;
-        SceneManager.LoadScene("Crossword");
-        Host.Step(0.5f);
+        OpenCrossword(1, 1, unlockedLevel);
     }
 
     [Fact]

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net;
 using Hammock;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // World 1 Level 4: STONE (0,2) H and NOTES (4,5) V cross at E; WordNet has "stone", and "notes" by its base form "note".
@@ -19,20 +18,12 @@ public class DefinitionTests : GameTest
         Host.Step(1f);
     }
 
-    static void Open(int world, int level)
-    {
-        Prefs.UnlockedWorld = world; Prefs.UnlockedLevel = level;
-        GameState.CurrentWorld = world; GameState.CurrentLevel = level;
-        SceneManager.LoadScene("Crossword");
-        Host.Step(0.5f);
-    }
-
     [Fact]
     public void TappingASolvedTileShowsTheDefinitionsOfEverySolvedWordOnIt()
     {
         using var servers = StandInServers.Start();
         Boot();
-        Open(1, 4);
+        OpenCrossword(1, 4, 4);
 
         Tap(Grid + "PuzzleWord (NOTES)/Tile (N)");
         Assert.Null(Host.Find(Popup));
@@ -61,7 +52,7 @@ public class DefinitionTests : GameTest
     {
         using var servers = StandInServers.Start();
         Boot();
-        Open(2, 2);
+        OpenCrossword(2, 2, 2);
         Word("CLOUD");
         Word("COULD");
         Tap(Grid + "PuzzleWord (CLOUD)/Tile (O)");

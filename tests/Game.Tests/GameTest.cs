@@ -31,6 +31,15 @@ public abstract class GameTest : IDisposable
         Host.Step(seconds);
     }
 
+    // Opens a crossword level as Home's Play does, with the unlocked level set first.
+    protected static void OpenCrossword(int world, int level, int unlockedLevel)
+    {
+        Prefs.UnlockedLevel = unlockedLevel;
+        GameState.CurrentWorld = world; GameState.CurrentLevel = level;
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Crossword");
+        Host.Step(0.5f);
+    }
+
     protected static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
     protected static string TextAt(string path) => Host.Texts().FirstOrDefault(t => t.path == path).text;
