@@ -36,9 +36,8 @@ public class LevelManager : SerializedMonoBehaviour
 
     public List<LevelData> GetLevels(int world) {
 
-        // This path has no language folder, unlike LoadLevel, so it finds only assets stored
-        // directly under World_n.
-        LevelData[] levels = Resources.LoadAll<LevelData>(string.Format("LevelData/World_{0}/", world));
+        // Same language folder as LoadLevel.
+        LevelData[] levels = Resources.LoadAll<LevelData>(string.Format("LevelData/{0}/World_{1}/", Prefs.Language, world));
         return levels.ToList();
 
     }

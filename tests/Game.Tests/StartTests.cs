@@ -20,6 +20,7 @@ public class StartTests : GameTest
         Assert.Equal("Crossword", Scene);
         Assert.Equal("Puzzle 1", Host.Texts().First(t => t.text.StartsWith("Puzzle")).text);
         var level = LevelManager.instance.LoadLevel(1, 1);
+        Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, LevelManager.instance.GetLevels(1).Select(l => l.LevelId));
         Assert.Equal(level.CrosswordData.Count, PuzzleRegion.instance.puzzleLines.Count);
         var cells = level.CrosswordData.SelectMany(l => Enumerable.Range(0, l.Word.Length).Select(i => l.Orientation == CrosswordLineOrientation.HORIZONTAL
             ? (l.Position.x + i, l.Position.y) : (l.Position.x, l.Position.y - i))).Distinct().Count();
