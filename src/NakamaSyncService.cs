@@ -31,9 +31,10 @@ public class NakamaSyncService : IDisposable
         isSyncingOngoing = true;
         Debug.Log(">>>>> Nakama Sync Started... <<<<<");
 
-        string json_push_request = PrepareRequest();
         try
         {
+            var pushedItems = _manager.Table<NakamaSyncTable>().ToList();
+            string json_push_request = PrepareRequest();
             var nakamaRpcResponse = await this.Sync(json_push_request);
             Debug.Log($"NakamaSync: PUSH/PULL Response Payload {nakamaRpcResponse}");
 
@@ -46,7 +47,7 @@ public class NakamaSyncService : IDisposable
                     OnPullDataLoaded(nakamaPullResponse);
             }
 
-            this.CleanupSyncingTable();
+            this.CleanupSyncingTable(pushedItems);
             isSyncingOngoing = false;
 
             Debug.Log(">>>>> Nakama Sync Completed... <<<<<");
@@ -173,9 +174,10 @@ public class NakamaSyncService : IDisposable
         return syncTypeValue;
     }
 
-    private void CleanupSyncingTable()
+    private void CleanupSyncingTable(List<NakamaSyncTable> pushedItems)
     {
-        var payloadItems = _manager.Table<NakamaSyncTable>().ToList();
+        // Only rows that were pushed, unchanged since: a row saved or updated during the RPC stays for the next sync.
+        var payloadItems = _manager.Table<NakamaSyncTable>().ToList().Where(c => pushedItems.Exists(p => p.Id == c.Id && p.Value == c.Value)).ToList();
         int totalCount = payloadItems.Count;
         for (int c = 0; c < totalCount; c++)
         {

@@ -28,18 +28,19 @@ public class SyncTests : GameTest
         return task.Result;
     }
 
-    // Routes the service's calls through this adapter: it records RPC bodies, and answers with Answer when set.
+    // Routes the service's calls through this adapter: it records RPC bodies, and answers with Held, else Answer, when set.
     class Adapter : IHttpAdapter
     {
         readonly IHttpAdapter real = new HttpRequestAdapter(new System.Net.Http.HttpClient());
         public string Answer;
+        public Task<string> Held;
         public List<string> Rpcs = new List<string>();
         public ILogger Logger { get; set; }
         public TransientExceptionDelegate TransientExceptionDelegate => real.TransientExceptionDelegate;
         public Task<string> SendAsync(string method, Uri uri, IDictionary<string, string> headers, byte[] body, int timeout, CancellationToken? ct)
         {
             if (uri.AbsolutePath.Contains("/rpc/")) Rpcs.Add(Encoding.UTF8.GetString(body));
-            return Answer != null ? Task.FromResult(Answer) : real.SendAsync(method, uri, headers, body, timeout, ct);
+            return Held ?? (Answer != null ? Task.FromResult(Answer) : real.SendAsync(method, uri, headers, body, timeout, ct));
         }
     }
 
@@ -144,5 +145,27 @@ public class SyncTests : GameTest
         NakamaSyncService.instance.StartSyncing();
         Assert.True(WaitFor(() => Pending == 0));
         Assert.Equal((7L, false), (LastSync, pulled));
+    }
+
+    [Fact]
+    public void AFailedPrepareLetsTheNextSyncRunAndRowsSavedDuringTheRpcStay()
+    {
+        Boot();
+        Assert.True(WaitFor(() => LastSync > 0));
+        var sync = NakamaSyncService.instance;
+        sync.SaveRecordToSyncTable(NakamaTableSyncType.Level, "1_1", "{\"world\":\"one\"}");
+        sync.StartSyncing();
+        sync.SaveRecordToSyncTable(NakamaTableSyncType.Level, "1_1", "{\"world\":1,\"level\":1}");
+
+        var answer = new TaskCompletionSource<string>();
+        Intercept().Held = answer.Task;
+        NakamaSyncPullResponse pull = null;
+        sync.OnPullDataLoaded = p => pull = p;
+        sync.StartSyncing();
+        sync.SaveRecordToSyncTable(NakamaTableSyncType.Level, "1_1", "{\"world\":1,\"level\":1,\"stars\":2}");
+        sync.SaveRecordToSyncTable(NakamaTableSyncType.Level, "1_2", "{\"world\":1,\"level\":2}");
+        answer.SetResult("{\"id\":\"lullo.sync\",\"payload\":\"{\\\"server_sync_date\\\":9}\"}");
+        Assert.True(WaitFor(() => pull != null));
+        Assert.Equal((9L, 2), (LastSync, Pending));
     }
 }
