@@ -62,6 +62,10 @@ public class UnityAdManager : MonoBehaviour
         {
             Advertisement.Show(zone, options);
         }
+        else
+        {
+            OnAdFinished?.Invoke();
+        }
     }
 
 

@@ -121,8 +121,10 @@ public class HintsAndStoreTests : GameTest
         Prefs.UnlockedLevel = 4;
         UnityAdManager.instance.ShowAd();
         Assert.Equal((1, true), (finished, UnityEngine.Advertisements.Advertisement.isShowing));
+        UnityAdManager.instance.ShowAd();
+        Assert.Equal(2, finished);
         Host.Step(0.2f);
-        Assert.Equal((2, 110), (finished, Tokens));
+        Assert.Equal((3, 110), (finished, Tokens));
     }
 
     [Fact]
