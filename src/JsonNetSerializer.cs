@@ -58,9 +58,9 @@ internal class JsonNetSerializer : Utf8Serializer, ISerializer, IDeserializer
 
     public T Deserialize<T>(RestResponse<T> response)
     {
-        // Returns default(T), which is null for classes, unless the content type is exactly
-        // "application/json" and the status is 200.
-        if (response.ContentType.Equals("application/json") && response.StatusCode == System.Net.HttpStatusCode.OK)
+        // Returns default(T), which is null for classes, unless the media type is "application/json"
+        // (a charset parameter aside) and the status is 200.
+        if (response.ContentType.Split(';')[0].Trim().Equals("application/json") && response.StatusCode == System.Net.HttpStatusCode.OK)
         {
             using (var stringReader = new StringReader(response.Content))
             {
@@ -80,7 +80,7 @@ internal class JsonNetSerializer : Utf8Serializer, ISerializer, IDeserializer
     {
         // This overload checks only the content type and not the status, so non-200 JSON bodies
         // are still deserialized.
-        if (response.ContentType.Equals("application/json"))
+        if (response.ContentType.Split(';')[0].Trim().Equals("application/json"))
         {
             using (var stringReader = new StringReader(response.Content))
             {

@@ -19,7 +19,7 @@ public static class WordDefinitions
             var list = Lookup(word);
             var body = list.Count > 0 ? JsonSerializer.Serialize(list)
                 : JsonSerializer.Serialize(new { reason = "Not Found", code = 404, message = $"No definitions found for {word}", type = "error" });
-            return Results.Text(body, "application/json", null, list.Count > 0 ? 200 : 404);
+            return Results.Text(body, "application/json", System.Text.Encoding.UTF8, list.Count > 0 ? 200 : 404);
         });
     }
 

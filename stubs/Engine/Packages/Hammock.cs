@@ -103,7 +103,7 @@ namespace Hammock
                 r.StatusCode = resp.StatusCode;
                 r.StatusDescription = resp.ReasonPhrase;
                 r.ResponseUri = resp.RequestMessage?.RequestUri;
-                r.ContentType = resp.Content.Headers.ContentType?.MediaType ?? "";
+                r.ContentType = resp.Content.Headers.ContentType?.ToString() ?? "";
                 foreach (var h in resp.Headers.Concat(resp.Content.Headers)) r.Headers.Add(h.Key, string.Join(",", h.Value));
                 using (var reader = new StreamReader(resp.Content.ReadAsStream(), Encoding.UTF8)) r.Content = reader.ReadToEnd();
             }
