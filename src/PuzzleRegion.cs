@@ -69,13 +69,14 @@ public class PuzzleRegion : MonoBehaviour
             var words = new List<WordFound>();
             for (int i = 0; i < progress.Item3.Length; i++) {
                 // A saved word that matches a crossword word is a level word, else a listed bonus
-                // word, else an extra word.
-                var cWord = levelData.CrosswordData.FirstOrDefault(c => c.Word == progress.Item3[i]);
+                // word, else an extra word. Saved words are upper-case; level words are upper-cased
+                // only further down, so they are compared upper-cased here.
+                var cWord = levelData.CrosswordData.FirstOrDefault(c => c.Word.ToUpper() == progress.Item3[i]);
                 var isLevelWord = cWord != null;
                 var isBonusWord = levelData.BonusWords.Contains(progress.Item3[i]);
 
                 words.Add(new WordFound {
-                    Word = isLevelWord ? cWord.Word : progress.Item3[i],
+                    Word = isLevelWord ? cWord.Word.ToUpper() : progress.Item3[i],
                     IsLevelWord = isLevelWord,
                     IsBonusWord = isBonusWord,
                     IsExtraWord = !isLevelWord && !isBonusWord

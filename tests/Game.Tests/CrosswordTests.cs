@@ -96,6 +96,11 @@ public class CrosswordTests : GameTest
         Assert.Equal("ARTS:True:True:False,SAT:False:False:True", string.Join(",", ExtraWord.instance.WordsFound.Select(f => $"{f.Word}:{f.IsLevelWord}:{f.IsBonusWord}:{f.IsExtraWord}")));
         DragWord("ARTS");
         Assert.Equal("You've already found this word.", TextAt("Canvas/MessageBubble/Text"));
+
+        var lowerCase = LevelManager.instance.LoadLevel(1, 1);
+        lowerCase.CrosswordData.ForEach(l => l.Word = l.Word.ToLower());
+        PuzzleRegion.instance.Load(lowerCase);
+        Assert.Equal("ARTS:True,SAT:False", string.Join(",", ExtraWord.instance.WordsFound.Select(f => $"{f.Word}:{f.IsLevelWord}")));
     }
 
     [Fact]
