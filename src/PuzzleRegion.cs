@@ -440,11 +440,11 @@ public class PuzzleRegion : MonoBehaviour
 
     /// <summary>
     /// Lets ExtraWord record a word completed by hints as a found level word, with the same sound
-    /// as a typed word.
+    /// as a typed word. A word already shown (typed while the hint flew) is left alone.
     /// </summary>
     static void CheckPuzzleLineCompleteAndHandle(CrosswordWord puzzleLine)
     {
-        if (puzzleLine.Tiles.Count(c => !c.isShown) == 0)
+        if (!puzzleLine.isShown && puzzleLine.Tiles.Count(c => !c.isShown) == 0)
         {
             puzzleLine.isShown = true;
             ExtraWord.instance.HandleWord(puzzleLine.wordData.Word, true, puzzleLine.wordData.IsBonusWord);
