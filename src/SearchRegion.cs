@@ -188,6 +188,9 @@ public class SearchRegion : MonoBehaviour
         if (image != null)
         {
             image.CrossFadeAlpha(0f, 0.2f, false);
+            // The texture and sprite made in AddBackground go with it.
+            Destroy(image.sprite.texture);
+            Destroy(image.sprite);
         }
 
         // The object is destroyed at once, so the fade started above is not seen.
