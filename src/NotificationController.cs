@@ -40,7 +40,7 @@ public class NotificationController : MonoBehaviour
 
     private void Start()
     {
-        ReturningToGameGame();
+        ReturningToGame();
     }
 
     void OnApplicationPause(bool pause)
@@ -51,7 +51,7 @@ public class NotificationController : MonoBehaviour
         }
         else
         {
-            ReturningToGameGame();
+            ReturningToGame();
         }
     }
 
@@ -64,7 +64,7 @@ public class NotificationController : MonoBehaviour
     /// Start and an unpause can both run on launch. The ingame flag lets the gift check run only
     /// once per return.
     /// </summary>
-    private void ReturningToGameGame()
+    private void ReturningToGame()
     {
         if (ingame) return;
         ingame = true;
