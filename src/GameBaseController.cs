@@ -62,9 +62,9 @@ public class GameBaseController : BaseController
             Debug.Log("Tablet Detected");
             if (sceneName == "Crossword")
             {
-                var PuzzleRegion = GameObject.Find("Canvas").transform.Find("Content/Grid/PuzzleRegion");
+                var puzzleRegion = GameObject.Find("Canvas").transform.Find("Content/Grid/PuzzleRegion");
                 // Subtracts 0.1 from the current scale, so 1 becomes 0.9.
-                PuzzleRegion.localScale -= new Vector3(0.1f, 0.1f, 0f);
+                puzzleRegion.localScale -= new Vector3(0.1f, 0.1f, 0f);
             }  
         }
     }

@@ -25,8 +25,8 @@ public class HintShop : MonoBehaviour
     {
         // The debit result is used as a success flag; on failure no hints are credited and the
         // token store opens.
-        var playerTokenBalance = TokenCurrencyManager.instance.DebitBalance(pack.HintPackPrice);
-        if(playerTokenBalance)
+        var isDebited = TokenCurrencyManager.instance.DebitBalance(pack.HintPackPrice);
+        if(isDebited)
         {
             Sound.instance.Play(Sound.Others.TokenIncrease);
 

@@ -171,12 +171,12 @@ public class SearchRegion : MonoBehaviour
         m_background.transform.SetParent(canvas.transform, false);
 
         // The background needs to be on top of everything - not just canvas, but all the UI
-        var m_backgroundCanvas = m_background.AddComponent<Canvas>();
+        var backgroundCanvas = m_background.AddComponent<Canvas>();
         // The overlay gets its own sorting canvas on the "Modals" layer so it draws above, and
         // blocks clicks on, the rest of the UI.
-        m_backgroundCanvas.overrideSorting = true;
-        m_backgroundCanvas.sortingLayerName = "Modals";
-        m_backgroundCanvas.sortingOrder = 1;
+        backgroundCanvas.overrideSorting = true;
+        backgroundCanvas.sortingLayerName = "Modals";
+        backgroundCanvas.sortingOrder = 1;
 
         // add a graphic raycaster to block clicking
         m_background.AddComponent<GraphicRaycaster>();

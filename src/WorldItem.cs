@@ -27,12 +27,12 @@ public class WorldItem : MonoBehaviour
         // World ids are 1-based and follow sibling order. Reordering tiles under their parent
         // changes which world each tile shows.
         worldId = transform.GetSiblingIndex()+1;
-        var WorldData = LevelManager.instance.GetWorldData(worldId);
-        var levelCount = WorldData.LevelCount;
+        var worldData = LevelManager.instance.GetWorldData(worldId);
+        var levelCount = worldData.LevelCount;
         int currentWorld = Prefs.UnlockedWorld;
         int currentLevel = Prefs.UnlockedLevel;
-        WorldLogoImage.sprite = WorldData.WorldImage;
-        WorldNameText.text = WorldData.WorldName;
+        WorldLogoImage.sprite = worldData.WorldImage;
+        WorldNameText.text = worldData.WorldName;
         // Worlds after the unlocked one are dimmed, show zero progress and cannot be clicked.
         if (worldId > currentWorld)
         {
