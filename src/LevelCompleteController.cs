@@ -68,8 +68,8 @@ public class LevelCompleteController : BaseController
 		WorldNameText.text = worldData.WorldName;
 		LevelNumberText.text = string.Format("Puzzle {0}", gameLevel.LevelNumber);
 		FoundWordsCountText.text = ExtraWord.instance.WordsFound.Count.ToString();
-		BonusWordsCountText.text = ExtraWord.instance.WordsFound.Count((WordFound c) => c.IsBonusWord).ToString();
-		ExtraWordsCountText.text = ExtraWord.instance.WordsFound.Count((WordFound c) => c.IsExtraWord).ToString();
+		BonusWordsCountText.text = ExtraWord.instance.WordsFound.Count(c => c.IsBonusWord).ToString();
+		ExtraWordsCountText.text = ExtraWord.instance.WordsFound.Count(c => c.IsExtraWord).ToString();
 		ScoreText.text = ScoreCounter.instance.CurrentScore.ToString();
 		// Input stays off while coins fly; it is turned back on either in CalculateTokensWon or
 		// after the coin loop ends.
@@ -91,21 +91,21 @@ public class LevelCompleteController : BaseController
 
 	private void UpdateExtraWordsAchievement()
 	{
-		var extraWordsAmount = ExtraWord.instance.WordsFound.Count((WordFound c) => c.IsExtraWord);
+		var extraWordsAmount = ExtraWord.instance.WordsFound.Count(c => c.IsExtraWord);
 		if (extraWordsAmount > 0)
 		{
-			AchievementManager.instance.IncreaseAchievementAccumulator(new string[] { "bonus1", "bonus2", "bonus3", "bonus4" }, ExtraWord.instance.WordsFound.Count((WordFound c) => c.IsExtraWord));
+			AchievementManager.instance.IncreaseAchievementAccumulator(new string[] { "bonus1", "bonus2", "bonus3", "bonus4" }, ExtraWord.instance.WordsFound.Count(c => c.IsExtraWord));
 		}
 	}
 
 	private void SetTipWords()
 	{
-		IEnumerable<string> enumerable = (from c in gameLevel.TipWords
-						   where !ExtraWord.instance.WordsFound.Select((WordFound d) => d.Word).Contains(c)
+		IEnumerable<string> tipWordsNotFound = (from c in gameLevel.TipWords
+						   where !ExtraWord.instance.WordsFound.Select(d => d.Word).Contains(c)
 						   select c);
-		if (enumerable.Count() > 0)
+		if (tipWordsNotFound.Count() > 0)
 		{
-			TipWordsText.text = string.Join(", ", enumerable);
+			TipWordsText.text = string.Join(", ", tipWordsNotFound);
 		}
 		else
 		{
@@ -119,16 +119,16 @@ public class LevelCompleteController : BaseController
 		giftedTokens = notificationGift?.GiftQty ?? 0;
 		if (GameState.CompletedLevelId % 5 == 0)
 		{
-			int num = ExtraWord.instance.WordsFound.Count();
+			int wordsFoundCount = ExtraWord.instance.WordsFound.Count();
 			// Applies on every fifth level: 0 words gives 0, 1 to 23 give 3, more give count minus
 			// 20, so 30 words give 10.
-			tokensWon = ((num != 0) ? ((num <= 23) ? 3 : (num - 20)) : 0);
+			tokensWon = ((wordsFoundCount != 0) ? ((wordsFoundCount <= 23) ? 3 : (wordsFoundCount - 20)) : 0);
 			// Each bonus word adds 3, so 30 words with 2 bonus words give 16.
-			tokensWon += ExtraWord.instance.WordsFound.Count((WordFound c) => c.IsBonusWord) * 3;
+			tokensWon += ExtraWord.instance.WordsFound.Count(c => c.IsBonusWord) * 3;
 		}
 		else
 		{
-			tokensWon = ExtraWord.instance.WordsFound.Count((WordFound c) => c.IsExtraWord);
+			tokensWon = ExtraWord.instance.WordsFound.Count(c => c.IsExtraWord);
 		}
 		TokensWonCountText.text = ((giftedTokens == 0) ? tokensWon.ToString() : string.Format("{0} + {1} FREE", tokensWon.ToString(), giftedTokens));
 		SaveWallet();
@@ -172,8 +172,7 @@ public class LevelCompleteController : BaseController
 				TokenCurrencyManager.instance.CreditBalance(1);
 			});
 			yield return new WaitForSeconds(0.1f);
-			int num = i + 1;
-			i = num;
+			i++;
 		}
 		yield return new WaitForSeconds(0.2f);
 		Time.timeScale = 1f;
@@ -254,7 +253,7 @@ public class LevelCompleteController : BaseController
 		yield return new WaitForSeconds(0.2f);
 		yield return new WaitForEndOfFrame();
 		Texture2D tex = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
-		tex.ReadPixels(new Rect(0f, 0f, (float)Screen.width, (float)Screen.height), 0, 0);
+		tex.ReadPixels(new Rect(0f, 0f, Screen.width, Screen.height), 0, 0);
 		tex.Apply();
 		// The same file name is reused, so each share overwrites the previous screenshot.
 		string filePath = Path.Combine(Application.temporaryCachePath, "lullo_screenshot.png");
