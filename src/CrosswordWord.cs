@@ -106,8 +106,8 @@ public class CrosswordWord : MonoBehaviour
 		RectTransform rt = GetComponent<RectTransform>();
 		
 		// For 5 letters at tileSize 80: 5*80 + 4*4 = 416 along the word.
-		Width = ((int)wordData.Orientation == 0) ? count*tileSize + ((count-1)*tileSize*0.05f) : tileSize;
-		Height = ((int)wordData.Orientation == 0) ? tileSize : count*tileSize + ((count-1)*tileSize*0.05f);
+		Width = (wordData.Orientation == CrosswordLineOrientation.HORIZONTAL) ? count*tileSize + ((count-1)*tileSize*0.05f) : tileSize;
+		Height = (wordData.Orientation == CrosswordLineOrientation.HORIZONTAL) ? tileSize : count*tileSize + ((count-1)*tileSize*0.05f);
 
 		rt.sizeDelta = new Vector2(Width, Height);
     }

@@ -78,7 +78,7 @@ public class DatabaseManager : MonoBehaviour
         word = word.ToUpper();
         if(wordList == null)
         {
-            wordList = _manager.Table<Words_EN>().ToList();;
+            wordList = _manager.Table<Words_EN>().ToList();
         }
         var words =  wordList.Where(c => c.word == word).ToList();
         return words.Count > 0;

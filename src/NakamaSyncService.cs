@@ -170,8 +170,7 @@ public class NakamaSyncService : IDisposable
     
     private int GetSyncTypeValue(NakamaTableSyncType syncType)
     {
-        var syncTypeValue = (int)Enum.Parse(typeof(NakamaTableSyncType), syncType.ToString());
-        return syncTypeValue;
+        return (int)syncType;
     }
 
     private void CleanupSyncingTable(List<NakamaSyncTable> pushedItems)

@@ -12,7 +12,7 @@ public class PopupOpener : MonoBehaviour
 
     public virtual void OpenPopup()
     {
-        GameObject go = (GameObject)Instantiate(popupPrefab);
+        GameObject go = Instantiate(popupPrefab);
         go.SetActive(true);
         
         go.transform.localScale = Vector3.zero;
@@ -24,7 +24,7 @@ public class PopupOpener : MonoBehaviour
 
     public virtual GameObject OpenAndGetPopup()
     {
-        GameObject go = (GameObject)Instantiate(popupPrefab);
+        GameObject go = Instantiate(popupPrefab);
         go.SetActive(true);
         
         go.transform.localScale = Vector3.zero;
@@ -38,7 +38,7 @@ public class PopupOpener : MonoBehaviour
 
     public static GameObject OpenPopup(GameObject canvas, GameObject popupPrefab)
     {
-        GameObject go = (GameObject)Instantiate(popupPrefab);
+        GameObject go = Instantiate(popupPrefab);
         go.SetActive(true);
 
         go.transform.localScale = Vector3.zero;

@@ -159,14 +159,12 @@ public class SearchRegion : MonoBehaviour
         image.material.mainTexture = backgroundTexture;
         image.sprite = sprite;
 
-        var color = image.color;
-        image.color = color;
         image.canvasRenderer.SetAlpha(0.0f);
         image.CrossFadeAlpha(1.0f, 0.4f, false);
 
         var canvas = GameObject.Find("Canvas");
         // Parent the background to the canvas and stretch it
-        m_background.transform.localScale = new Vector3(1f, 1f, 1f);
+        m_background.transform.localScale = Vector3.one;
         m_background.GetComponent<RectTransform>().sizeDelta = canvas.GetComponent<RectTransform>().sizeDelta;
         m_background.transform.SetParent(canvas.transform, false);
 

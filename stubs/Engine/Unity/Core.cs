@@ -24,7 +24,6 @@ public class Object
 
     public static void Destroy(Object o, float t = 0f) => Host.Destroy(o, t);
     public static void DontDestroyOnLoad(Object o) => ((o as Component)?.go ?? (GameObject)o).transform.root.gameObject.ddol = true;
-    public static Object Instantiate(Object original) => Host.Clone(original, null, false, null, default);
     public static T Instantiate<T>(T original) where T : Object => (T)Host.Clone(original, null, false, null, default);
     public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays = false) where T : Object => (T)Host.Clone(original, parent, worldPositionStays, null, default);
     public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent = null) where T : Object => (T)Host.Clone(original, parent, true, position, rotation);
